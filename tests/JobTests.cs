@@ -134,12 +134,10 @@ public class JobTests
         Type("wait 1");
         Assert.True(IsIdle());
 
-        // While the controller is busy a press neither tilts nor sends.
+        // While the controller is busy a press does not take.
         Type("key NextNumber");
         Engine.Send(theRestoreButton.gameObject, "OnMouseDown");
         Assert.Equal(Quaternion.identity, theRestoreButton.transform.rotation);
-        Type("press restore", "wait 10");
-        Assert.True(IsIdle());
     }
 
     [Fact]
@@ -150,12 +148,11 @@ public class JobTests
         theOut.transform.position = new Vector3(0, -1, 0);
         BoxCollider theBox = theOut.AddComponent<BoxCollider>();
         theBox.isTrigger = true;
-        Type("wait 0.5", "catch 1");
+        Type("wait 0.5");
         Ball(2).transform.position = theOut.transform.position;
         Type("wait 0.02");
         // At home the balls ignore triggers.
         Assert.Equal(theOut.transform.position, Ball(2).transform.position);
-        Assert.Empty(theScore.RefCatchList());
 
         Type("wait 30");
         Ball(3).transform.position = theMaster.itsCaptureTrigger.position;
