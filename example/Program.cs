@@ -132,10 +132,11 @@ public static class Program
         Engine.Run(Time.deltaTime);
     }
 
+    public static int BallsInDrum() => theMaster.itsBingoNumber.Skip(1).Count(b => b.transform.position.magnitude <= DrumWall.itsRadius + 0.01f);
+
     public static string Report()
     {
-        int theInDrum = theMaster.itsBingoNumber.Skip(1).Count(b => b.transform.position.magnitude <= DrumWall.itsRadius + 0.01f);
-        return $"t {Time.time:0.00}  drawn [{string.Join(" ", theScore.RefCatchList())}]  drum phase {theDrum.RefPhase()}  buttons {(theMaster.IsButtonAvail() ? "on" : "off")}  balls in drum {theInDrum}  light {theLighting.light.intensity:0.0}"
+        return $"t {Time.time:0.00}  drawn [{string.Join(" ", theScore.RefCatchList())}]  drum phase {theDrum.RefPhase()}  buttons {(theMaster.IsButtonAvail() ? "on" : "off")}  balls in drum {BallsInDrum()}  light {theLighting.light.intensity:0.0}"
             + string.Concat(Engine.screen.Select(d => $"\n  screen: {d.kind} \"{d.what}\" at {d.where}"));
     }
 }

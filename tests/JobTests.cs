@@ -31,7 +31,6 @@ public class JobTests
     static Drawn Shown(string theWhat) => Engine.screen.FirstOrDefault(d => d.what == theWhat);
     static Vector3 Home(int theNumber) => new Vector3(-1.5f + (theNumber - 1) % 15 * 0.05f, 0.6f - (theNumber - 1) / 15 * 0.05f, 0);
     static BingoNumberAction Ball(int theNumber) => theMaster.itsBingoNumber[theNumber];
-    static int BallsInDrum() => theMaster.itsBingoNumber.Skip(1).Count(b => b.transform.position.magnitude < 0.31f);
     static bool IsIdle() => theDrum.RefPhase() == 2 && theMaster.IsButtonAvail();
 
     [Fact]
