@@ -69,7 +69,7 @@ public static class Program
         theMaster.itsBingoNumber = new BingoNumberAction[76];
         for (int theNumber = 1; theNumber < 76; ++theNumber)
         {
-            GameObject theBall = Child("Ball " + theNumber, theBalls, new Vector3(-1.5f + (theNumber - 1) % 15 * 0.05f, 0.6f - (theNumber - 1) / 15 * 0.05f, 0));
+            GameObject theBall = Child("Ball " + theNumber, theBalls, HomeSlot(theNumber));
             theBall.AddComponent<Rigidbody>();
             theBall.AddComponent<SphereCollider>().radius = 0.022f;
             theBall.AddComponent<MeshFilter>().mesh = new Mesh { uv = new[] { new Vector2(0, 0.9f), new Vector2(0.1f, 0.9f), new Vector2(0, 1), new Vector2(0.1f, 1) } };
@@ -80,6 +80,8 @@ public static class Program
         theDrawButton = PushButton("Draw", 1);
         theRestoreButton = PushButton("Restore", 2);
     }
+
+    public static Vector3 HomeSlot(int theNumber) => new Vector3(-1.5f + (theNumber - 1) % 15 * 0.05f, 0.6f - (theNumber - 1) / 15 * 0.05f, 0);
 
     static GameObject Child(string theName, GameObject theParent, Vector3 theLocalPosition)
     {

@@ -29,7 +29,6 @@ public class JobTests
     }
 
     static Drawn Shown(string theWhat) => Engine.screen.FirstOrDefault(d => d.what == theWhat);
-    static Vector3 Home(int theNumber) => new Vector3(-1.5f + (theNumber - 1) % 15 * 0.05f, 0.6f - (theNumber - 1) / 15 * 0.05f, 0);
     static BingoNumberAction Ball(int theNumber) => theMaster.itsBingoNumber[theNumber];
     static bool IsIdle() => theDrum.RefPhase() == 2 && theMaster.IsButtonAvail();
 
@@ -44,13 +43,13 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_DrawRecordsTheFirstBallCaughtAndSendsItHome()
+    public void J2_DrawRecordsTheFirstBallCaughtAndSendsItHomeSlot()
     {
         StartMachine();
         DrawCatching(23, 5);
         Assert.Equal(new[] { 23 }, theScore.RefCatchList());
         Assert.True(theMaster.audio.isPlaying);
-        Assert.Equal(Home(23), Ball(23).transform.position);
+        Assert.Equal(HomeSlot(23), Ball(23).transform.position);
         Assert.True(IsIdle());
 
         Type("press draw", "wait 7", "catch 7", "wait 3");
@@ -85,11 +84,11 @@ public class JobTests
         DrawCatching(23);
         Type("press restore", "wait 2.5");
         Assert.Equal(0, theDrum.RefPhase());
-        Assert.Equal(Home(75) + Vector3.right, Ball(75).transform.position);
+        Assert.Equal(HomeSlot(75) + Vector3.right, Ball(75).transform.position);
         Type("wait 30");
         Assert.True(IsIdle());
         Assert.Equal(74, BallsInDrum());
-        Assert.Equal(Home(23), Ball(23).transform.position);
+        Assert.Equal(HomeSlot(23), Ball(23).transform.position);
     }
 
     [Fact]
