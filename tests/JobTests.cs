@@ -43,7 +43,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_DrawRecordsTheFirstBallCaughtAndSendsItHomeSlot()
+    public void J2_DrawRecordsTheFirstBallCaughtAndSendsItHome()
     {
         StartMachine();
         DrawCatching(23, 5);
