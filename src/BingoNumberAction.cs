@@ -140,6 +140,7 @@ public class BingoNumberAction : MonoBehaviour {
 	}
 	public void GoHome () {
 		if (itsPhase != 0) {
+			GoFree();
 			itsPhase = 0;
 			itsRigidbody.velocity = Vector3.zero;
             itsRigidbody.useGravity = false;
