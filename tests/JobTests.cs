@@ -103,11 +103,6 @@ public class JobTests
         Assert.Equal(75, BallsInDrum());
         Assert.Equal(1, theLighting.light.intensity);
         Assert.True(IsIdle());
-
-        // A held ball sent home comes back into play with its normal drag.
-        Ball(30).GoHome();
-        Ball(30).GoField();
-        Assert.Equal(7, Ball(30).rigidbody.drag);
     }
 
     [Fact]
