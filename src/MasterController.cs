@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-[System.Serializable]
 public class MasterController : MonoBehaviour
 {
     public DrumMotor    itsDrumMotor;
@@ -309,6 +308,4 @@ public class MasterController : MonoBehaviour
     {
         itsGuiMatrix = theGuiMatrix;
     }
-
-    public virtual void Main() {}
 }
