@@ -65,11 +65,10 @@ public class BingoNumberAction : MonoBehaviour {
 		}
 	}
 	public void OnCollisionEnter (Collision theCollision) {
-		BingoNumberAction theNumber = null;
 		// Hits under 0.7 make no sound. When two balls collide only the higher-numbered one plays,
 		// so each pair sounds once.
 		if (theCollision.relativeVelocity.magnitude > 0.7f) {
-			theNumber = theCollision.transform.GetComponent<BingoNumberAction>();
+			BingoNumberAction theNumber = theCollision.transform.GetComponent<BingoNumberAction>();
 			if (!theNumber) itsAudio.Play();
 			else if (theNumber.itsNumber < itsNumber) itsAudio.Play();
 		}
@@ -78,12 +77,11 @@ public class BingoNumberAction : MonoBehaviour {
 	/// The phase is left unchanged. Physics is paused while the ball is moved, then restored.
 	/// </summary>
 	public void GoBackField () {
-        Vector3 theColumnPosition = new Vector3();
         itsRigidbody.velocity = Vector3.zero;
 		itsRigidbody.useGravity = false;
 		itsRigidbody.isKinematic = true;
-        theColumnPosition = new Vector3(Random.Range(-0.15f, 0.15f), 0.15f, 0);
-        RaycastHit theRaycastHit = new RaycastHit();
+        Vector3 theColumnPosition = new Vector3(Random.Range(-0.15f, 0.15f), 0.15f, 0);
+        RaycastHit theRaycastHit;
         // Sphere-casts down from a random x at height 0.15 and sets the ball 0.05 above where the
         // cast stopped. With no hit within 0.3 it stays at 0.15.
         if (Physics.SphereCast(theColumnPosition, 0.022f, -Vector3.up, out theRaycastHit, 0.3f)) itsRigidbody.position = theColumnPosition - Vector3.up * (theRaycastHit.distance - 0.05f);
@@ -174,24 +172,17 @@ public class BingoNumberAction : MonoBehaviour {
     /// after 1.5 s) so the balls do not all check together.
     /// </summary>
     private IEnumerator PhysicTest() {
-        Vector3 theLastPosition = new Vector3();
-        Vector3 theNextPosition = new Vector3();
-        Collider[] theColliders = null;
-        Collider theCollider = null;
-        Rigidbody theRigidbody = null;
-        bool theTestFlag = false;
-        theLastPosition = itsRigidbody.position;
+        Vector3 theLastPosition = itsRigidbody.position;
         yield return new WaitForSeconds(1.0f + itsNumber * 0.0125f);
         while (true) {
-            theNextPosition = itsRigidbody.position;
+            Vector3 theNextPosition = itsRigidbody.position;
             // A ball that moved less than 0.0001 yet reports a speed above 0.1 is taken as wedged.
             // If another rigidbody's centre is within 0.03, the ball is put back in the drum.
             if ((theNextPosition - theLastPosition).magnitude < 0.0001f && itsRigidbody.velocity.magnitude > 0.1f && (itsPhase == 1 || itsPhase == 2)) {
-                theColliders = Physics.OverlapSphere(theNextPosition, 0.05f);
-                foreach (Collider ca in theColliders) {
-                    theCollider = ca;
-                    theTestFlag = false;
-                    theRigidbody = theCollider.rigidbody;
+                Collider[] theColliders = Physics.OverlapSphere(theNextPosition, 0.05f);
+                foreach (Collider theCollider in theColliders) {
+                    bool theTestFlag = false;
+                    Rigidbody theRigidbody = theCollider.rigidbody;
                     if (theRigidbody && theRigidbody != itsRigidbody) {
                         if ((theRigidbody.position - theNextPosition).magnitude < 0.03f) {
                             theTestFlag = true;
