@@ -5,13 +5,13 @@ using UnityEngine;
 /// </summary>
 public class LightingManager : MonoBehaviour {
 	private Light itsLight;
-	private float itsBaseInt;
+	private float itsBaseIntensity;
 	private float itsIntensity;
 	private int itsPhase;
 	public void Awake () {
 		itsLight = light;
-		itsBaseInt = light.intensity;
-		itsIntensity = itsBaseInt;
+		itsBaseIntensity = light.intensity;
+		itsIntensity = itsBaseIntensity;
 		itsPhase = 0;
 	}
 	public void Update () {
@@ -26,8 +26,8 @@ public class LightingManager : MonoBehaviour {
 				break;
 			case 3:
 				itsIntensity += 2 * Time.deltaTime;
-				if (itsBaseInt <= itsIntensity) {
-					itsIntensity = itsBaseInt;
+				if (itsBaseIntensity <= itsIntensity) {
+					itsIntensity = itsBaseIntensity;
 					itsPhase = 0;
 				}
 				itsLight.intensity = itsIntensity;
