@@ -273,8 +273,7 @@ public class MasterController : MonoBehaviour
         // The capture trigger is shifted along x to open (0.39) or close (0.24) the catch area.
         float   theX = isCatchAvail ? 0.39f : 0.24f;
 
-        Vector3 thePosition;
-        thePosition     = itsCaptureTrigger.position;
+        Vector3 thePosition = itsCaptureTrigger.position;
         thePosition.x   = theX;
         itsCaptureTrigger.position = thePosition;
     }
