@@ -280,12 +280,11 @@ public class MasterController : MonoBehaviour
 
     void SetHoldMode(bool theValue)
     {
-        int theIndex;
         if (theValue)
-            for (theIndex = 1; theIndex < 76; ++theIndex)
+            for (int theIndex = 1; theIndex < 76; ++theIndex)
                 itsBingoNumber[theIndex].GoHold();
         else
-            for (theIndex = 1; theIndex < 76; ++theIndex)
+            for (int theIndex = 1; theIndex < 76; ++theIndex)
                 itsBingoNumber[theIndex].GoFree();
     }
 
